@@ -1,0 +1,12 @@
+using System.IO;
+
+namespace LegacySystem
+{
+	namespace IO
+	{
+		public class File
+		{
+			public File () {}
+		}
+	}
+}
