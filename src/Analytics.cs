@@ -72,6 +72,25 @@ public class BBanalytics {
 	}
 }
 
+/// <summary>
+/// The component on __analytics that joins BBanalytics and the remote version check to the
+/// GoogleAnalytics beside it; appVersion is set in the scene.
+/// </summary>
+public class Analytics : MonoBehaviour
+{
+	public static Analytics Instance;
+	public static GoogleAnalytics gua;
+	
+	public string appVersion;
+	
+	public void setup()
+	{
+		Instance = this;
+		gua = GetComponent<GoogleAnalytics>();
+		BBanalytics.analyticsInitialized = true;
+	}
+}
+
 public class GoogleAnalytics : MonoBehaviour
 {
 	public static GoogleAnalytics instance;
@@ -246,7 +265,7 @@ public class GoogleAnalytics : MonoBehaviour
 		if(instance)
 			instance.doLogEvent(action, category, label);
 	}
-	void doLogEvent(string action, string category, string label)
+	void doLogEvent(string action, string category, string label, string value="")
 	{
 	
 		action=WWW.EscapeURL(action);
@@ -256,6 +275,8 @@ public class GoogleAnalytics : MonoBehaviour
 			category= "&ec=" + WWW.EscapeURL(category);
 		if(label.Length>0)
 			label= "&el=" + WWW.EscapeURL(label);
+		if(value.Length>0)
+			value= "&ev=" + value;
 		
 		string body="v=1"+
 			"&ul="+lang +
@@ -269,10 +290,16 @@ public class GoogleAnalytics : MonoBehaviour
 				"&ea="+action+
 				category+
 				label+
+				value+
 				"&qt=2500"+ 
 				agent +
 				"&z="+(int)(UnityEngine.Random.value*10000000); // Avoid Caching
 		new WWW(url, System.Text.Encoding.UTF8.GetBytes(body), headers);
+	}
+	
+	public void sendEventHit(string category, string action, string label, int value)
+	{
+		doLogEvent(action, category, label, value.ToString());
 	}
 	
 	public static void LogTransaction(string id, float revenue=-1f, string currency="", string affiliation="", string item="",int quantity=0) 

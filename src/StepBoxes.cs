@@ -123,6 +123,10 @@ public class stepBoxes : MonoBehaviour
 
 	public static void newWorldText(float y)
 	{
+		worldText_01.textMesh.text = getText();
+		worldText_01.trans.position = new Vector3(0f, y, worldText_01.trans.position.z);
+		worldText_01.MR.enabled = true;
+		worldText_01.bounceInx = 0;
 	}
 
 	// Get extents/bounds of a box

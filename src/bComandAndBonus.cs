@@ -156,18 +156,6 @@ public class bonus : GUIItem
 	
 }
 
-public enum bonusState{
-	
-	waitForNoInput,
-	checkInput,
-	close,
-	clickRocket,
-	clickUmbrella,
-	clickBox,
-	earnStars
-	
-}
-
 public class bonuses : MonoBehaviour {
 
 	static public GUIItem earnStars;

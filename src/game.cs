@@ -3,38 +3,6 @@ using UnityEngine;
 using Vectrosity;
 using System;
 
-public enum gameState
-{
-	none = -1,
-	setup,
-	restart,
-	restart_over,
-	initInterstitial,
-	showInterstitial,
-	beanboy_hopin,
-	waitForInput,
-	waitForNoInput,
-	dragInput,
-	flickBoy,
-	hangLedge,
-	showMenu,
-	showMenuOver,
-	gamePlayAd,
-	rocketBoost,
-	
-	rocketBoost_2,
-	full_ad,
-	nagScreen,
-	nagScreen_2,
-	nagScreen_3,
-	nagScreen_4,
-	nagScreen_5,
-	nagScreen_fade,
-	menuSequence,
-	menuSequence_exit,
-	finish,
-}
-
 public class game : MonoBehaviour {
 	
 	public static game thisScript;

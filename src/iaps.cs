@@ -200,7 +200,7 @@ public class iaps : MonoBehaviour {
 			settingsMenu thisScript = menu.menuSettings as settingsMenu;
 			thisScript.restoreButton.guiText.enabled = false;
 			thisScript.restoreButton.guiTexture.enabled = true;
-			thisScript.restoreButton.guiTexture.texture = game.thisScript.spinningWheel[game.spinningWheelInx];
+			thisScript.restoreButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
 			thisScript.restoreButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
 			thisScript.restoreButton.guiTexture.transform.localPosition = Vector3.zero;
 		} else if( state == purchaseState.showMessage ){
@@ -247,7 +247,7 @@ public class iaps : MonoBehaviour {
 			settingsMenu thisScript = menu.menuSettings as settingsMenu;
 			thisScript.testIAPButton.guiText.enabled = false;
 			thisScript.testIAPButton.guiTexture.enabled = true;
-			thisScript.testIAPButton.guiTexture.texture = game.thisScript.spinningWheel[game.spinningWheelInx];
+			thisScript.testIAPButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
 			thisScript.testIAPButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
 			thisScript.testIAPButton.guiTexture.transform.localPosition = Vector3.zero;
 
@@ -295,7 +295,7 @@ public class iaps : MonoBehaviour {
 			settingsMenu thisScript = menu.menuSettings as settingsMenu;
 			thisScript.adsButton.guiText.enabled = false;
 			thisScript.adsButton.guiTexture.enabled = true;
-			thisScript.adsButton.guiTexture.texture = game.thisScript.spinningWheel[game.spinningWheelInx];
+			thisScript.adsButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
 			thisScript.adsButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
 			thisScript.adsButton.guiTexture.transform.localPosition = Vector3.zero;
 			

@@ -142,8 +142,8 @@ public class scoreMenu : menuItem
 
 	public void updateOnlineScore() 
 	{
-		scoreLoading1.guiTexture.texture = game.thisScript.spinningWheel[ game.spinningWheelInx ];		
-		scoreLoading2.guiTexture.texture = game.thisScript.spinningWheel[ game.spinningWheelInx ];
+		scoreLoading1.guiTexture.texture = game.thisScript.spinningWheel[ (int)game.spinningWheelInx ];		
+		scoreLoading2.guiTexture.texture = game.thisScript.spinningWheel[ (int)game.spinningWheelInx ];
 
 		scoreLoading1.set( false );
 		scoreLoading2.set( false );
