@@ -87,7 +87,7 @@ namespace UnityEngine
 			foreach (AnimationState s in states.Values) {
 				if (!s.playing) continue;
 				s.time += dt * s.speed;
-				if (s.time >= s.length) { s.time = s.length; s.playing = false; }
+				if (s.time >= s.length - 1e-5f) { s.time = s.length; s.playing = false; }
 			}
 		}
 

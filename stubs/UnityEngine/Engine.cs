@@ -27,6 +27,7 @@ namespace UnityEngine
 		internal static bool mouseHeld, escapeNext, escapeNow;
 		internal static Vector3 mousePos;
 		static TextWriter output = Console.Out;
+		static readonly object printLock = new object();
 
 		// Every printed line goes here.
 		public static TextWriter Out { get { return output; } set { output = value ?? Console.Out; } }
@@ -46,7 +47,7 @@ namespace UnityEngine
 
 		internal static void Print(string line)
 		{
-			lock (scenes) {
+			lock (printLock) {
 				output.WriteLine(line);
 				output.Flush();
 			}
@@ -80,7 +81,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = Time.fixedDeltaTime;
-			Time.time += Time.deltaTime;
+			Time.time = (float)(Time.frameCount * 0.02);
 			escapeNow = escapeNext;
 			escapeNext = false;
 
@@ -114,6 +115,9 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed) Call(b, "OnApplicationQuit");
+			// Requests sent at quit, such as an analytics session end, get a few seconds to go out.
+			var wait = System.Diagnostics.Stopwatch.StartNew();
+			while (WWW.inFlight > 0 && wait.ElapsedMilliseconds < 5000) System.Threading.Thread.Sleep(10);
 		}
 
 		static bool Live(MonoBehaviour b) { return b.enabled && b.go.activeInHierarchy; }
@@ -127,20 +131,16 @@ namespace UnityEngine
 		static void PrintTexts()
 		{
 			foreach (Component c in texts) {
-				if (c.destroyed || !c.go.activeInHierarchy) continue;
-				string text;
 				var gt = c as GUIText;
-				if (gt != null) {
-					if (!gt.enabled) continue;
-					text = gt.text;
-				} else {
-					var mr = c.go.GetComponent<MeshRenderer>();
-					if (mr != null && !mr.enabled) continue;
-					text = ((TextMesh)c).text;
+				var mr = c.go.GetComponent<MeshRenderer>();
+				// A hidden text is forgotten, so it is printed again when it shows.
+				if (c.destroyed || !c.go.activeInHierarchy || (gt != null ? !gt.enabled : mr != null && !mr.enabled)) {
+					printed.Remove(c);
+					continue;
 				}
-				text = text ?? "";
+				string text = (gt != null ? gt.text : ((TextMesh)c).text) ?? "";
 				string last;
-				if (printed.TryGetValue(c, out last) && last == text) continue;
+				if ((printed.TryGetValue(c, out last) ? last : "") == text) continue;
 				printed[c] = text;
 				Print(c.name + ": " + text.Replace("\r", "").Replace("\n", "\\n"));
 			}

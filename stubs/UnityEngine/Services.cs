@@ -158,12 +158,14 @@ namespace UnityEngine
 		string err;
 		byte[] data;
 		HttpWebRequest request;
+		internal static int inFlight;
 
 		public WWW(string url) : this(url, null, null) { }
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			this.url = url;
+			Interlocked.Increment(ref inFlight);
 			var thread = new Thread(() => Run(postData, headers));
 			thread.IsBackground = true;
 			thread.Start();
@@ -209,6 +211,7 @@ namespace UnityEngine
 				err = e.Message;
 			}
 			done = true;
+			Interlocked.Decrement(ref inFlight);
 		}
 
 		static byte[] Read(WebResponse response)
