@@ -12,7 +12,7 @@ public class PlayTests
 	// fall capped) and the steps' sliding, up to the first step, ledge or ground met, with a small
 	// margin; the first fling for which hit(point, velocity, what was met, its extents then) holds
 	// is made and its flight waited out. False if there is none.
-	static bool Fling(Func<Vector3, Vector3, collider, Vector4, bool> hit)
+	internal static bool Fling(Func<Vector3, Vector3, collider, Vector4, bool> hit)
 	{
 		Play.Do("down 0.5 0.6", "wait 0.4");
 		Vector3 b = beanboy.bodybone.position;
@@ -61,7 +61,7 @@ public class PlayTests
 
 	// Lands on the newest step from above and comes to rest well inside its top (it slides on
 	// after landing, bouncing as in flickBoy).
-	static bool Climb()
+	internal static bool Climb()
 	{
 		collider s = stepBoxes.lastColl;
 		return Fling((p, v, c, e) => {
