@@ -18,15 +18,12 @@ public static class Run
 	// requests sent to the server on port (0: a closed port, no server).
 	public static void Fresh(CrossAppDomainDelegate scenario, string prefs = null, int port = 0)
 	{
+		// The domain is left to the process's end: Mono's AppDomain.Unload can deadlock.
 		AppDomain domain = AppDomain.CreateDomain("game", null, AppDomain.CurrentDomain.SetupInformation);
-		try {
-			domain.SetData("prefs", prefs ?? Path.GetTempFileName());
-			domain.SetData("port", port == 0 ? Server.FreePort() : port);
-			domain.SetData("scenario", scenario);
-			domain.DoCallBack(Scenario);
-		} finally {
-			AppDomain.Unload(domain);
-		}
+		domain.SetData("prefs", prefs ?? Path.GetTempFileName());
+		domain.SetData("port", port == 0 ? Server.FreePort() : port);
+		domain.SetData("scenario", scenario);
+		domain.DoCallBack(Scenario);
 	}
 
 	// Assertion failures don't cross AppDomains: their text does.

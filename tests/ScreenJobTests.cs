@@ -12,6 +12,13 @@ public class ScreenJobTests
 	static void ClimbAndFall()
 	{
 		for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(PlayTests.Climb(), "no fling lands on step " + i);
+		for (int i = 0; i < 4 && game.hasGottenOffGround; i++) FallToGround();
+		Assert.False(game.hasGottenOffGround, "no restart");
+	}
+
+	// Flings toward the ground and waits until play waits for input again.
+	static void FallToGround()
+	{
 		Assert.True(PlayTests.Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
 		for (int i = 0; i < 500 && game.state != gameState.waitForInput; i++) Play.Do("wait 0.02");
 		Assert.Equal(gameState.waitForInput, game.state);
@@ -169,8 +176,7 @@ public class ScreenJobTests
 			Assert.True(PlayTests.Climb());
 			Assert.InRange(stepBoxes.worldText_01.trans.position.y - beanboy.bodybone.position.y, 0.24f, 0.26f);
 			int from = Play.Output.Length;
-			Assert.True(PlayTests.Fling((p, v, c, e) => c == game.ground));
-			Play.Do("wait 1");
+			for (int i = 0; i < 4 && stepBoxes.touchingColl != game.ground; i++) FallToGround();
 			Assert.Contains("_worldText_01: ", Play.Output.Substring(from));
 		});
 	}
