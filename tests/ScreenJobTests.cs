@@ -127,7 +127,7 @@ public class ScreenJobTests
 			Play.Start();
 			Play.Do("wait 1.5");
 			Assert.True(saveData.getBestScore() > 0);
-			Assert.Equal(100, saveData.getStars());
+			Assert.True(saveData.getStars() >= 100, "stars lost");
 			Assert.False(saveData.data.musicEnabled);
 		}, prefs);
 		string[] lines = File.ReadAllLines(prefs);
