@@ -113,11 +113,14 @@ public class PlayTests
 			for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(Climb(), "no fling lands on step " + i);
 			Assert.True(game.hasGottenOffGround, "never off the ground");
 			int from = Play.Output.Length;
-			Assert.True(Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
 			bool restarted = false;
-			for (int i = 0; i < 100 && game.state != gameState.waitForInput; i++) {
-				restarted |= game.state == gameState.restart;
-				Play.Do("wait 0.02");
+			// A fling aimed at the ground may yet catch a ledge on the way down: then another.
+			for (int n = 0; n < 4 && !restarted; n++) {
+				Assert.True(Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
+				for (int i = 0; i < 100 && game.state != gameState.waitForInput && game.state != gameState.hangLedge; i++) {
+					restarted |= game.state == gameState.restart;
+					Play.Do("wait 0.02");
+				}
 			}
 			Assert.True(restarted, "no restart, state " + game.state);
 			Assert.Equal(gameState.waitForInput, game.state);

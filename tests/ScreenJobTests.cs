@@ -14,14 +14,15 @@ public class ScreenJobTests
 		for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(PlayTests.Climb(), "no fling lands on step " + i);
 		for (int i = 0; i < 4 && game.hasGottenOffGround; i++) FallToGround();
 		Assert.False(game.hasGottenOffGround, "no restart");
+		Assert.Equal(gameState.waitForInput, game.state);
 	}
 
-	// Flings toward the ground and waits until play waits for input again.
+	// Flings toward the ground and waits until play waits for input again (or, should the fling
+	// catch a ledge on the way, for the next fling).
 	static void FallToGround()
 	{
 		Assert.True(PlayTests.Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
-		for (int i = 0; i < 500 && game.state != gameState.waitForInput; i++) Play.Do("wait 0.02");
-		Assert.Equal(gameState.waitForInput, game.state);
+		for (int i = 0; i < 500 && game.state != gameState.waitForInput && game.state != gameState.hangLedge; i++) Play.Do("wait 0.02");
 	}
 
 	// A small jump: today's best rises, the camera stays low.
