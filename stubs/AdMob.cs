@@ -5,7 +5,6 @@
  * (the viewer closes it); the banner prints a line when it turns shown or hidden.
  */
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class AdmobAd {
@@ -30,7 +29,7 @@ public class AdmobAd {
 	}
 
 	public void LoadBannerAd (BannerAdType type, AdLayout layout) {
-		AdmobAdRunner.After (LoadDelay, () => {
+		StubRunner.After (LoadDelay, () => {
 			bannerLoaded = true;
 			AdmobAdAgent.ReceivedBanner ();
 		});
@@ -51,7 +50,7 @@ public class AdmobAd {
 	}
 
 	public void LoadInterstitialAd (bool loadOnly) {
-		AdmobAdRunner.After (LoadDelay, () => {
+		StubRunner.After (LoadDelay, () => {
 			interstitialLoaded = true;
 			AdmobAdAgent.ReceivedInterstitial ();
 		});
@@ -60,13 +59,13 @@ public class AdmobAd {
 	public void ShowInterstitialAd () {
 		if (!interstitialLoaded) {
 			Debug.Log ("ad: no interstitial loaded");
-			AdmobAdRunner.After (LoadDelay, () => AdmobAdAgent.FailedInterstitial ("no interstitial loaded"));
+			StubRunner.After (LoadDelay, () => AdmobAdAgent.FailedInterstitial ("no interstitial loaded"));
 			return;
 		}
 		interstitialLoaded = false;
 		Debug.Log ("ad: interstitial shown");
 		AdmobAdAgent.PresentedInterstitial ();
-		AdmobAdRunner.After (InterstitialShownFor, () => {
+		StubRunner.After (InterstitialShownFor, () => {
 			Debug.Log ("ad: interstitial dismissed");
 			AdmobAdAgent.DismissedInterstitial ();
 		});
@@ -108,27 +107,4 @@ public class AdmobAdAgent {
 	internal static void FailedInterstitial (string err) { OnFailedToReceiveAdInterstitial?.Invoke (err); }
 	internal static void PresentedInterstitial () { OnPresentScreenInterstitial?.Invoke (); }
 	internal static void DismissedInterstitial () { OnDismissScreenInterstitial?.Invoke (); }
-}
-
-// Runs the plug-in's answers when they fall due, from a hidden kept object made on first use.
-class AdmobAdRunner : MonoBehaviour {
-	static AdmobAdRunner runner;
-	readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>> ();
-
-	internal static void After (float seconds, Action action) {
-		if (runner == null) {
-			GameObject go = new GameObject ("AdmobAdRunner");
-			UnityEngine.Object.DontDestroyOnLoad (go);
-			runner = go.AddComponent<AdmobAdRunner> ();
-		}
-		runner.pending.Add (new KeyValuePair<float, Action> (Time.time + seconds, action));
-	}
-
-	void Update () {
-		List<KeyValuePair<float, Action>> due = pending.FindAll (p => p.Key <= Time.time);
-		pending.RemoveAll (p => p.Key <= Time.time);
-		foreach (KeyValuePair<float, Action> p in due) {
-			p.Value ();
-		}
-	}
 }

@@ -6,7 +6,6 @@
  * Only code among the tests may make it answer paid, through GoogleIAB.purchaseAnswer.
  */
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public enum SmartIAPStoreSelection { GooglePlay }
@@ -77,7 +76,7 @@ public class SmartIAP {
 
 	// Gives back the non-consumables the store holds as paid: none, unless a test answers paid.
 	public void RestoreCompletedTransactions () {
-		BillingRunner.Later (() => {
+		StubRunner.After (GoogleIAB.AnswerDelay, () => {
 			string[] paid = Array.FindAll (nonConsumables, sku => GoogleIAB.PaidReceipt (sku) != null);
 			if (paid.Length == 0) {
 				Debug.Log ("billing: restore found nothing to restore");
@@ -95,6 +94,9 @@ public class SmartIAP {
 
 // Purchases.
 public class GoogleIAB {
+	// Game time from a request to its answer; more than zero, so the answer comes on a later frame.
+	internal const float AnswerDelay = 0.5f;
+
 	public static event Action<GoogleIABReceipt> OnPurchaseComplete;
 	public static event Action<string> OnReceiptPosted;
 	public static event Action<string> OnFailedToPostReceipt;
@@ -122,7 +124,7 @@ public class GoogleIAB {
 	}
 
 	public void Purchase (string sku) {
-		BillingRunner.Later (() => {
+		StubRunner.After (AnswerDelay, () => {
 			GoogleIABReceipt receipt = PaidReceipt (sku);
 			if (receipt == null) {
 				Debug.Log ("billing: purchase " + sku + " failed: payment declined (unpaid)");
@@ -146,31 +148,5 @@ public class GoogleIAB {
 
 	internal static GoogleIABReceipt PaidReceipt (string sku) {
 		return purchaseAnswer == null ? null : purchaseAnswer (sku);
-	}
-}
-
-// Runs the store's answers when they fall due, from a hidden kept object made on first use.
-class BillingRunner : MonoBehaviour {
-	// Game time from a request to its answer; more than zero, so the answer comes on a later frame.
-	const float AnswerDelay = 0.5f;
-
-	static BillingRunner runner;
-	readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>> ();
-
-	internal static void Later (Action action) {
-		if (runner == null) {
-			GameObject go = new GameObject ("BillingRunner");
-			UnityEngine.Object.DontDestroyOnLoad (go);
-			runner = go.AddComponent<BillingRunner> ();
-		}
-		runner.pending.Add (new KeyValuePair<float, Action> (Time.time + AnswerDelay, action));
-	}
-
-	void Update () {
-		List<KeyValuePair<float, Action>> due = pending.FindAll (p => p.Key <= Time.time);
-		pending.RemoveAll (p => p.Key <= Time.time);
-		foreach (KeyValuePair<float, Action> p in due) {
-			p.Value ();
-		}
 	}
 }
