@@ -74,6 +74,25 @@ public class PlayTests
 		});
 	}
 
+	// Climbs until the character has left the ground (a score past 25).
+	internal static void LeaveTheGround()
+	{
+		for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(Climb(), "no fling lands on step " + i);
+		Assert.True(game.hasGottenOffGround, "never off the ground");
+	}
+
+	// Flings back to the ground until the round restarts (only the restart clears
+	// hasGottenOffGround); a fling aimed at the ground may yet catch a ledge on the way: then another.
+	internal static void FallToRestart()
+	{
+		for (int n = 0; n < 4 && game.hasGottenOffGround; n++) {
+			Assert.True(Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
+			for (int i = 0; i < 500 && game.state != gameState.waitForInput && game.state != gameState.hangLedge; i++) Play.Do("wait 0.02");
+		}
+		Assert.False(game.hasGottenOffGround, "no restart, state " + game.state);
+		Assert.Equal(gameState.waitForInput, game.state);
+	}
+
 	[Fact]
 	public void Climb_lands_on_the_step_raises_a_new_one_and_scores()
 	{
@@ -110,22 +129,10 @@ public class PlayTests
 		Run.Fresh(() => {
 			Play.Start();
 			Play.Do("wait 1.5");
-			for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(Climb(), "no fling lands on step " + i);
-			Assert.True(game.hasGottenOffGround, "never off the ground");
+			LeaveTheGround();
 			int from = Play.Output.Length;
-			bool restarted = false;
-			// A fling aimed at the ground may yet catch a ledge on the way down: then another.
-			for (int n = 0; n < 4 && !restarted; n++) {
-				Assert.True(Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
-				for (int i = 0; i < 100 && game.state != gameState.waitForInput && game.state != gameState.hangLedge; i++) {
-					restarted |= game.state == gameState.restart;
-					Play.Do("wait 0.02");
-				}
-			}
-			Assert.True(restarted, "no restart, state " + game.state);
-			Assert.Equal(gameState.waitForInput, game.state);
+			FallToRestart();
 			Assert.Equal(0, game.score);
-			Assert.False(game.hasGottenOffGround);
 			Assert.InRange(stepBoxes.lastColl.extents.w, 0.4f, 1.2f);
 			Assert.Contains("_GUI_score: 0", Play.Output.Substring(from));
 		});
@@ -206,7 +213,7 @@ public class PlayTests
 				Assert.Equal(gameState.waitForInput, game.state);
 				Assert.False(saveData.data.noAds);
 			}, port: server.Port);
-			Assert.Contains("Alive.php", server.Output);
+			Assert.Contains("Alive.php", server.OutputMatching("Alive.php"));
 		}
 	}
 }

@@ -7,22 +7,11 @@ using Xunit;
 
 public class ScreenJobTests
 {
-	// Climbs until the character has left the ground, then flings it back down, so the round
-	// restarts; returns once play is waiting for input again.
+	// Climbs off the ground and falls back, so the round restarts.
 	static void ClimbAndFall()
 	{
-		for (int i = 0; i < 8 && !game.hasGottenOffGround; i++) Assert.True(PlayTests.Climb(), "no fling lands on step " + i);
-		for (int i = 0; i < 4 && game.hasGottenOffGround; i++) FallToGround();
-		Assert.False(game.hasGottenOffGround, "no restart");
-		Assert.Equal(gameState.waitForInput, game.state);
-	}
-
-	// Flings toward the ground and waits until play waits for input again (or, should the fling
-	// catch a ledge on the way, for the next fling).
-	static void FallToGround()
-	{
-		Assert.True(PlayTests.Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
-		for (int i = 0; i < 500 && game.state != gameState.waitForInput && game.state != gameState.hangLedge; i++) Play.Do("wait 0.02");
+		PlayTests.LeaveTheGround();
+		PlayTests.FallToRestart();
 	}
 
 	// A small jump: today's best rises, the camera stays low.
@@ -69,7 +58,7 @@ public class ScreenJobTests
 				Assert.True(Play.Until(() => Play.Output.Contains("_subMenu_score_text2: world rank: 1\\nof 1 climbers today")));
 				Assert.Matches("_subMenu_score_text1: last climb: .*[1-9].*best today: .*[1-9].*best ever: .*[1-9]", Play.Output);
 			}, port: server.Port);
-			Assert.Contains("CheckRank.php?score=", server.Output);
+			Assert.Contains("CheckRank.php?score=", server.OutputMatching("CheckRank"));
 		}
 		Run.Fresh(() => {
 			Play.Start();
@@ -153,16 +142,17 @@ public class ScreenJobTests
 				ClimbAndFall();
 				Play.Until(() => false, 1);
 			}, port: server.Port);
-			Assert.Matches("ea=Restart&ec=Game&el=LastHeight&ev=[1-9]", server.Output);
+			Assert.Matches("ea=Restart&ec=Game&el=LastHeight&ev=[1-9]", server.OutputMatching("el=LastHeight(.|\n)*el=Stars|el=Stars(.|\n)*el=LastHeight"));
 			Assert.Contains("ea=Restart&ec=Game&el=Stars&ev=", server.Output);
 			Run.Fresh(() => {
 				Play.Start();
+				Assert.True(Play.Until(() => remoteUpdate.state == 999));
 				Play.Do("wait 1.5", "tap _menu_settings", "wait 1", "tap _subMenu_settings_analytics", "wait 1", "back", "wait 1");
 				Assert.False(saveData.data.GAEnabled);
 				ClimbAndFall();
 				Play.Until(() => false, 1);
 			}, port: server.Port);
-			Assert.Equal(2, Regex.Matches(server.Output, "ea=Restart").Count);
+			Assert.Equal(2, Regex.Matches(server.OutputMatching("(Init.php(.|\n)*){2}"), "ea=Restart").Count);
 		}
 	}
 
@@ -177,7 +167,9 @@ public class ScreenJobTests
 			Assert.True(PlayTests.Climb());
 			Assert.InRange(stepBoxes.worldText_01.trans.position.y - beanboy.bodybone.position.y, 0.24f, 0.26f);
 			int from = Play.Output.Length;
-			for (int i = 0; i < 4 && stepBoxes.touchingColl != game.ground; i++) FallToGround();
+			for (int i = 0; i < 4 && stepBoxes.touchingColl != game.ground; i++) {
+				Assert.True(PlayTests.Fling((p, v, c, e) => c == game.ground), "no fling to the ground");
+			}
 			Assert.Contains("_worldText_01: ", Play.Output.Substring(from));
 		});
 	}
