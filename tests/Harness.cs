@@ -99,12 +99,13 @@ public sealed class Server : IDisposable
 
 	public string Output { get { lock (lines) return string.Join("\n", lines); } }
 
-	// The output once it matches pattern, or after ten seconds: requests of a finished run may
-	// still be on their way, and the server's lines reach us a little later.
+	// The output once it matches pattern, or after 30 seconds (a request's time-out): requests of a
+	// finished run may still be on their way, slow on a busy machine, and the server's lines reach
+	// us a little later.
 	public string OutputMatching(string pattern)
 	{
 		var clock = Stopwatch.StartNew();
-		while (!System.Text.RegularExpressions.Regex.IsMatch(Output, pattern) && clock.Elapsed.TotalSeconds < 10) {
+		while (!System.Text.RegularExpressions.Regex.IsMatch(Output, pattern) && clock.Elapsed.TotalSeconds < 30) {
 			Thread.Sleep(20);
 		}
 		return Output;
