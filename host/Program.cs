@@ -2,7 +2,8 @@
  * The example that does the engine's part: registers the two scenes as blank placeholders, loads
  * the start scene, runs frames at 50 a second of wall-clock time and reads typed commands, one a
  * line: down X Y, move X Y, up (a finger at viewport fractions, 0 0 bottom left), tap X Y or
- * tap NAME, back, wait SECONDS, status, quit. End of input quits.
+ * tap NAME, back, wait SECONDS, status, debug STARS SECONDS (sets the debug component's fields, as
+ * the editor's inspector does), quit. End of input quits.
  * Host.exe [--debug] [--prefs FILE]
  */
 using System;
@@ -113,6 +114,11 @@ public static class Host
 		case "status":
 			Print("status: state=" + game.state + " score=" + (int)(game.score * 10) + " best=" + saveData.getBestScore()
 				+ " stars=" + saveData.getStars() + " menu=" + (menu.activeMenu == null ? "none" : menu.activeMenu.GetType().Name));
+			break;
+		case "debug":
+			debug d = GameObject.Find("__game").GetComponent<debug>();
+			d.addStars = int.Parse(w[1]);
+			d.addRocketTime = float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture);
 			break;
 		case "quit":
 			return false;

@@ -72,6 +72,7 @@ public static class Scenes
 		g.boxMaterial = new Material();
 		g.swipeMaterial = new Material();
 		g.boyTrailMaterial = new Material();
+		go.AddComponent<debug>();
 
 		GameObject a = Obj("__analytics");
 		a.AddComponent<Analytics>().appVersion = AppVersion;
@@ -121,7 +122,8 @@ public static class Scenes
 		GameObject boyRoot = Obj("beanboyRoot", boy.transform);
 		Obj("boybody", boyRoot.transform).AddComponent<SkinnedMeshRenderer>();
 		Obj("eyebone", boyRoot.transform);
-		Obj("bodybone", boy.transform, 0, beanboy.radius);
+		// A bone of the body, a little below the collision centre (beanboy.radius up).
+		Obj("bodybone", boy.transform, 0, beanboy.radius * 0.9f);
 		Obj("leftArm", boy.transform).AddComponent<MeshRenderer>();
 		Obj("rightArm", boy.transform).AddComponent<MeshRenderer>();
 		Obj("leftSqueeze", boy.transform);

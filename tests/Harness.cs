@@ -14,12 +14,16 @@ using UnityEngine;
 
 public static class Run
 {
+	static readonly object creating = new object();
+
 	// Runs scenario in a new AppDomain, with its save in prefs (a new file if null) and its web
 	// requests sent to the server on port (0: a closed port, no server).
 	public static void Fresh(CrossAppDomainDelegate scenario, string prefs = null, int port = 0)
 	{
-		// The domain is left to the process's end: Mono's AppDomain.Unload can deadlock.
-		AppDomain domain = AppDomain.CreateDomain("game", null, AppDomain.CurrentDomain.SetupInformation);
+		// The domain is left to the process's end: Mono's AppDomain.Unload can deadlock. Domains are
+		// made one at a time: Mono's first look-up of the default domain races (NullReferenceException).
+		AppDomain domain;
+		lock (creating) domain = AppDomain.CreateDomain("game", null, AppDomain.CurrentDomain.SetupInformation);
 		domain.SetData("prefs", prefs ?? Path.GetTempFileName());
 		domain.SetData("port", port == 0 ? Server.FreePort() : port);
 		domain.SetData("scenario", scenario);

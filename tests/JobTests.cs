@@ -16,4 +16,19 @@ public class JobTests
 			Assert.True(stepBoxes.lastColl.extents.y > 0.3f);
 		});
 	}
+
+	[Fact]
+	public void Debug_command_sets_the_debug_fields_and_its_update_adds_the_stars_and_rocket_time()
+	{
+		Run.Fresh(() => {
+			Play.Start();
+			Play.Do("wait 1.5");
+			int before = saveData.getStars();
+			float time = game.time;
+			Play.Do("debug 40 3", "wait 0.1");
+			Assert.Equal(before + 40, saveData.getStars());
+			Assert.Contains("_GUI_stars: " + (before + 40) + "\n", Play.Output);
+			Assert.Equal(time - 3, game.time, 3);
+		});
+	}
 }

@@ -15,7 +15,7 @@ public class PlayTests
 	internal static bool Fling(Func<Vector3, Vector3, collider, Vector4, bool> hit)
 	{
 		Play.Do("down 0.5 0.6", "wait 0.4");
-		Vector3 b = beanboy.bodybone.position;
+		Vector3 b = beanboy.boy.trans.position + new Vector3(0, beanboy.radius, 0);
 		var boxes = stepBoxes.boxes;
 		for (float vy = 0.03f; vy <= 0.225f; vy += 0.003f)
 			for (float vx = -0.2f; vx <= 0.2f; vx += 0.003f) {
@@ -60,11 +60,12 @@ public class PlayTests
 	}
 
 	// Lands on the newest step from above and comes to rest well inside its top (it slides on
-	// after landing, bouncing as in flickBoy).
+	// after landing, bouncing as in flickBoy). A landing on the collider's margin catches the
+	// ledge (bodybone lies a little below the centre): once it hangs, a short flick pulls it up.
 	internal static bool Climb()
 	{
 		collider s = stepBoxes.lastColl;
-		return Fling((p, v, c, e) => {
+		bool landed = Fling((p, v, c, e) => {
 			if (c != s || p.y - v.y / 2 < e.w) return false;
 			for (int i = 0; i < 60; i++, v = Fall(v + beanboy.gravity), p += v / 2) {
 				v *= 0.975f;
@@ -72,6 +73,11 @@ public class PlayTests
 			}
 			return Mathf.Abs(p.x - (e.x + e.z) / 2) < (e.z - e.x) / 2 - 0.09f;
 		});
+		if (landed && game.state == gameState.hangLedge) {
+			Play.Do("wait 0.5", "down 0.5 0.6", "wait 0.2", "move 0.5 0.58", "up");
+			for (int i = 0; i < 200 && game.state == gameState.flickBoy; i++) Play.Do("wait 0.02");
+		}
+		return landed;
 	}
 
 	// Climbs until the character has left the ground (a score past 25).
@@ -106,6 +112,26 @@ public class PlayTests
 			Assert.True(stepBoxes.lastColl.extents.y > top, "no new step above");
 			Assert.True(saveData.getBestScore() > 0, "no best score");
 			Assert.Matches("_GUI_score: [1-9]", Play.Output);
+		});
+	}
+
+	// At rest on a step's outer corner, inside the collider's margin of one radius but outside the
+	// box itself, the character is on no ground: it must catch the ledge, not fly on for ever.
+	[Fact]
+	public void Resting_on_a_steps_corner_catches_the_ledge()
+	{
+		Run.Fresh(() => {
+			Play.Start();
+			Play.Do("wait 1.5");
+			Vector4 e = stepBoxes.lastColl.extents;
+			// The corner towards the middle: the step may stand against a tower.
+			float x = e.x + e.z > 0 ? e.x + beanboy.radius * 0.3f : e.z - beanboy.radius * 0.3f;
+			beanboy.SetPos(new Vector3(x, e.w - beanboy.radius, beanboy.boy.trans.position.z));
+			beanboy.velocity = Vector3.zero;
+			game.subState = 0;
+			game.state = gameState.flickBoy;
+			Play.Do("wait 1");
+			Assert.Equal(gameState.hangLedge, game.state);
 		});
 	}
 

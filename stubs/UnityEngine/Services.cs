@@ -183,6 +183,7 @@ namespace UnityEngine
 				request = (HttpWebRequest)WebRequest.Create(url);
 				request.Timeout = 30000;
 				request.ReadWriteTimeout = 30000;
+				request.KeepAlive = false;
 				if (headers != null)
 					foreach (DictionaryEntry h in headers) {
 						string k = h.Key.ToString(), v = h.Value == null ? "" : h.Value.ToString();
