@@ -314,7 +314,7 @@ public class GoogleAnalytics : MonoBehaviour
 		// Revenue below zero, including the default -1, leaves tr out; an empty currency or
 		// affiliation is left out too.
 		if(revenue>=0f)
-			revs= "&tr=" + revenue;
+			revs= "&tr=" + revenue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		if(currency.Length>0)
 			currency= "&cu=" + WWW.EscapeURL(currency);
 		if(affiliation.Length>0)

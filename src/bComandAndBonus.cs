@@ -197,6 +197,7 @@ public class bonuses : MonoBehaviour {
 
 			Vector3 pos = rocket.costText.transform.position;
 			pos.z = 5;
+			rocket.costText.transform.position = pos;
 		}
 		
 		

@@ -170,12 +170,11 @@ public class beanboy : MonoBehaviour {
 	
 	public static void boyTrailUpdate()
 	{	
-		trailPoints[0] = bodybone.transform.position;
-
 		for (int i = trailPoints.Length - 1; i > 0; i--)
 		{
 			trailPoints[i] = trailPoints[i - 1];
 		}
+		trailPoints[0] = bodybone.transform.position;
 		
 		for (int i = trailWidths.Length - 1; i > 0; i--)
 		{

@@ -307,7 +307,7 @@ public class collider {
 		if ( SegmentIntersectRectangle( extents.x+beanboy.radius, extents.y, extents.z-beanboy.radius, extents.w, pos.x, pos.y, pos.x, pos.y-checkDist ) ) {
 		
 			
-			groundPos = new Vector3(pos.y, extents.w, pos.z);
+			groundPos = new Vector3(pos.x, extents.w, pos.z);
 		}
 
 		return groundPos;

@@ -1142,7 +1142,7 @@ public 	bool drawBoxes;
 		fingerStartTex.scaleBounce();
 		if(inputLocked)return;
 		
-		
+		fingerEndOrig = cam_GUI.ScreenToViewportPoint(Input.mousePosition);
 			
 		fingerEnd = cam_GUI.ScreenToViewportPoint(Input.mousePosition);
 		fingerEnd.z = 0;

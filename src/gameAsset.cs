@@ -56,6 +56,8 @@ public class gameAsset {
 		
 		textMesh = _go.GetComponent<TextMesh>();
 		
+		SMR = _go.GetComponent<SkinnedMeshRenderer>();
+		
 		setWidthHeight();
 		
 		if (MR != null && MF != null) {

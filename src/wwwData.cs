@@ -64,6 +64,7 @@ public class wwwData
 			}
 			data.exitFast = true;
 		}
+		worker.Dispose();
 
 		yield break;
 	}

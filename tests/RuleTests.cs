@@ -54,8 +54,8 @@ public class RuleTests
 			box.collID = collisions.collID;
 			Assert.Equal(Vector3.zero, box.checkLedge(new Vector3(0.14f, 1.2f, 0)));
 
-			// Just above the top, within the inner x range: ground.
-			Near(1.2f + r, box.checkGround(new Vector3(0, 1.28f, 0)).y);
+			// Just above the top, within the inner x range: ground, under the body.
+			Near(new Vector4(0.05f, 1.2f + r, 0, 0), box.checkGround(new Vector3(0.05f, 1.28f, 0)));
 			Assert.Equal(Vector3.zero, box.checkGround(new Vector3(0.14f, 1.28f, 0)));
 			Assert.Equal(Vector3.zero, box.checkGround(new Vector3(0, 1.4f, 0)));
 			Assert.Equal(Vector3.zero, game.leftTower.checkGround(new Vector3(0.4f, 1, 0)));
