@@ -117,13 +117,13 @@ public class collider {
 		
 		bool isTouching = false;
 			
-		Vector2 nextestPoint = Vector2.zero;
+		Vector2 nearestPoint = Vector2.zero;
 		
 		if (this == game.leftTower) {
 		
 			if (pos.x > extents.x) {
 			
-				nextestPoint = new Vector2(extents.x, pos.y);
+				nearestPoint = new Vector2(extents.x, pos.y);
 				isTouching = true;
 
 			}
@@ -132,7 +132,7 @@ public class collider {
 		
 			if (pos.x < extents.z) {
 				
-				nextestPoint = new Vector2(extents.z, pos.y);
+				nearestPoint = new Vector2(extents.z, pos.y);
 				isTouching = true;
 
 			}
@@ -141,7 +141,7 @@ public class collider {
 			
 			if (pos.y < extents.w) {
 
-				nextestPoint = new Vector2(pos.x, extents.w);
+				nearestPoint = new Vector2(pos.x, extents.w);
 				isTouching = true;
 				
 
@@ -149,15 +149,15 @@ public class collider {
 			
 		} else if (pos.x > extents.x && pos.x < extents.z && pos.y > extents.y && pos.y < extents.w) {
 		
-			nextestPoint = getNearestPointInPerimeter( extents.x, extents.w, extents.z-extents.x, extents.w-extents.y, pos.x, pos.y );
+			nearestPoint = getNearestPointInPerimeter( extents.x, extents.w, extents.z-extents.x, extents.w-extents.y, pos.x, pos.y );
 			isTouching = true;
 		}
 		
 		if (isTouching) {
 			
-			Vector2 dir = new Vector2(nextestPoint.x, nextestPoint.y)-new Vector2(pos.x, pos.y);
+			Vector2 dir = new Vector2(nearestPoint.x, nearestPoint.y)-new Vector2(pos.x, pos.y);
 			
-			offset = new Vector4(dir.x, dir.y, nextestPoint.x, nextestPoint.y);
+			offset = new Vector4(dir.x, dir.y, nearestPoint.x, nearestPoint.y);
 			
 			
 			collisions.collID++;
