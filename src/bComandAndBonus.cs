@@ -105,7 +105,7 @@ public class bonus : GUIItem
 		} else if (this == bonuses.rocket) {
 
 			
-			if ((int)game.state <= 7) {
+			if (game.state <= gameState.beanboy_hopin) {
 				return;
 			}
 			
