@@ -783,7 +783,7 @@ public 	bool drawBoxes;
 					state = gameState.waitForInput;
 					
 					if(ground.box != null){
-						beanboy.boy.trans.parent = (Transform)ground.box.trans.parent;
+						beanboy.boy.trans.parent = ground.box.trans.parent;
 					}
 					
 					
@@ -815,7 +815,7 @@ public 	bool drawBoxes;
 							state = gameState.waitForInput;
 							
 							if(ground.box != null){
-								beanboy.boy.trans.parent = (Transform)ground.box.trans.parent;
+								beanboy.boy.trans.parent = ground.box.trans.parent;
 							}
 						}
 						
