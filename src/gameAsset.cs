@@ -14,7 +14,7 @@ public class gameAsset {
 	public SphereCollider sphereColl;
 	public BoxCollider boxColl;
 	
-	public new Animation animation;
+	public Animation animation;
 	
 	public Mesh origMesh;
 	
