@@ -248,8 +248,6 @@ public class scoreMenu : menuItem
 
 			setScoreText();
 			setScoreText2();
-			Vector3 y = scoreText.transform.localPosition;
-			y.y = 0.035f;
 			
 			scoreText2.set( false );
 		}
