@@ -315,8 +315,7 @@ public class stars : MonoBehaviour {
         else
         {
             p = getStar2();
-            Vector3 pos = starPos;
-            p.set(pos, getRandValue());
+            p.set(starPos, getRandValue());
             coll.particles.Add(p);
         }
     }
