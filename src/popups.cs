@@ -8,8 +8,6 @@ public class popups {
 	public static bool waitForUpdate = false;
 	public static float msgDisplayTime = 0f;
 	
-	public popups() {}
-	
 	public static void setup () {
 		message = new GUIItem(GameObject.Find ("_GUI_message"));
 	}

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class quality : MonoBehaviour {
 	public static bool lowQuality = false;
-	public quality() {}
 
 	public static void setup() {
 		lowQuality = false;

@@ -24,10 +24,6 @@ public class remoteUpdate : MonoBehaviour {
 	
 	public static StringBuilder sb = new StringBuilder();
 	
-	public remoteUpdate() {
-		
-	}
-	
 	public static void setup() {
 		menuLogo = new GUIItem( GameObject.Find("_menu_logo_text_root"));
 		

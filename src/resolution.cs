@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class resolution {
 	public static float xRatio;
-	public resolution() {}
 
 	public static void setup() {
 		xRatio = (float)Screen.width / (float)Screen.height / (2f/3f);

@@ -8,8 +8,6 @@ public class screenshots {
 	public static float timePassed = 0f;
 	public static float lastTime = 0f;
 	
-	public screenshots() {}
-	
 	public static void setup() {
 		if (doScreenshots) {
 			Debug.Log("WARNING! SCREENSHOT CAPTURE IS ENABLED!");

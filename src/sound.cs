@@ -46,8 +46,6 @@ public class sound : MonoBehaviour {
 
 	public static bool stretchThisFrame = false;
 	
-	public sound() {}
-	
 	public void Awake() {
 		thisScript = this;
 		whistle = new GameObject("_sound_whistle").AddComponent<AudioSource>();
