@@ -164,7 +164,7 @@ public class settingsMenu : menuItem
 
 	public void setAds() 
 	{
-		bool wroteAdsThisBloody = false;
+		bool adsChanged = false;
 		if ( state == menuState.iap ) 
 		{
 			game.state = gameState.processMenu;
@@ -174,7 +174,7 @@ public class settingsMenu : menuItem
 				lastState = gameState.none;
 				state = menuState.init;
 				setPurchaseButton( adsButton.guiText, saveData.data.noAds_bought, saveData.data.noAds  );
-				wroteAdsThisBloody = true;
+				adsChanged = true;
 			}
 		} 
 		else 
@@ -184,12 +184,12 @@ public class settingsMenu : menuItem
 				bool val = !saveData.data.noAds;
 				saveData.setAds( val );
 				setPurchaseButton( adsButton.guiText, saveData.data.noAds_bought,saveData.data.noAds  );
-				wroteAdsThisBloody = true;
+				adsChanged = true;
 				if ( state == menuState.iap )
 					state = menuState.init;
 			}
 		}
-		if ( wroteAdsThisBloody ) 
+		if ( adsChanged ) 
 		{
 			if( saveData.data.noAds )
 			{
