@@ -197,12 +197,12 @@ public class iaps : MonoBehaviour {
 			time = Time.time;
 			canRestorePurchases = true;
 		} else if( state == purchaseState.waitForResponse ){
-			settingsMenu thisScript = menu.menuSettings as settingsMenu;
-			thisScript.restoreButton.guiText.enabled = false;
-			thisScript.restoreButton.guiTexture.enabled = true;
-			thisScript.restoreButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
-			thisScript.restoreButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
-			thisScript.restoreButton.guiTexture.transform.localPosition = Vector3.zero;
+			settingsMenu settings = menu.menuSettings as settingsMenu;
+			settings.restoreButton.guiText.enabled = false;
+			settings.restoreButton.guiTexture.enabled = true;
+			settings.restoreButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
+			settings.restoreButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
+			settings.restoreButton.guiTexture.transform.localPosition = Vector3.zero;
 		} else if( state == purchaseState.showMessage ){
 			if( !popups.update() ){
 				return false;
@@ -244,12 +244,12 @@ public class iaps : MonoBehaviour {
 			state = purchaseState.showMessage;
 
 		}else if( state == purchaseState.waitForResponse ){
-			settingsMenu thisScript = menu.menuSettings as settingsMenu;
-			thisScript.testIAPButton.guiText.enabled = false;
-			thisScript.testIAPButton.guiTexture.enabled = true;
-			thisScript.testIAPButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
-			thisScript.testIAPButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
-			thisScript.testIAPButton.guiTexture.transform.localPosition = Vector3.zero;
+			settingsMenu settings = menu.menuSettings as settingsMenu;
+			settings.testIAPButton.guiText.enabled = false;
+			settings.testIAPButton.guiTexture.enabled = true;
+			settings.testIAPButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
+			settings.testIAPButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
+			settings.testIAPButton.guiTexture.transform.localPosition = Vector3.zero;
 
 		} else if( state == purchaseState.showMessage ){
 			if( !popups.update() ){
@@ -292,12 +292,12 @@ public class iaps : MonoBehaviour {
 			state = purchaseState.showMessage;
 			
 		}else if( state == purchaseState.waitForResponse ){
-			settingsMenu thisScript = menu.menuSettings as settingsMenu;
-			thisScript.adsButton.guiText.enabled = false;
-			thisScript.adsButton.guiTexture.enabled = true;
-			thisScript.adsButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
-			thisScript.adsButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
-			thisScript.adsButton.guiTexture.transform.localPosition = Vector3.zero;
+			settingsMenu settings = menu.menuSettings as settingsMenu;
+			settings.adsButton.guiText.enabled = false;
+			settings.adsButton.guiTexture.enabled = true;
+			settings.adsButton.guiTexture.texture = game.thisScript.spinningWheel[(int)game.spinningWheelInx];
+			settings.adsButton.guiTexture.transform.localScale = Vector3.one * 0.75f;
+			settings.adsButton.guiTexture.transform.localPosition = Vector3.zero;
 			
 		} else if( state == purchaseState.showMessage ){
 			if( !popups.update() ){
